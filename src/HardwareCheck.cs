@@ -43,13 +43,15 @@ namespace HardwareCheck
         {
             // The list is loaded from an embedded resource; the name must match the namespace plus
             // file name or the stream is null.
-            Stream hardwareCheckListStream = typeof(HardwareCheck).Assembly.GetManifestResourceStream(typeof(HardwareCheck).Namespace + ".HardwareCheckList.xml");
-            // Any WMI failure reports the system as unsupported rather than throwing.
-            if (!GetSystemInfo(out string manufacturer, out string productName, out string sku))
+            using (Stream hardwareCheckListStream = typeof(HardwareCheck).Assembly.GetManifestResourceStream(typeof(HardwareCheck).Namespace + ".HardwareCheckList.xml"))
             {
-                return false;
+                // Any WMI failure reports the system as unsupported rather than throwing.
+                if (!GetSystemInfo(out string manufacturer, out string productName, out string sku))
+                {
+                    return false;
+                }
+                return IsSupportTorritixOptimizer(hardwareCheckListStream, manufacturer, productName, sku);
             }
-            return IsSupportTorritixOptimizer(hardwareCheckListStream, manufacturer, productName, sku);
         }
 
         public static SystemModel Model
@@ -112,7 +114,7 @@ namespace HardwareCheck
         {
             // Only the two listed manufacturer names pass; the XML list is not read for any other
             // manufacturer.
-            if (!manufacturer.ToUpper().Contains(@"TORRITIX INC.") && !manufacturer.ToUpper().Contains(@"TORRITIX TECHNOLOGIES INC."))
+            if (!manufacturer.ToUpperInvariant().Contains(@"TORRITIX INC.") && !manufacturer.ToUpperInvariant().Contains(@"TORRITIX TECHNOLOGIES INC."))
             {
                 return false;
             }
@@ -184,9 +186,15 @@ namespace HardwareCheck
             // Check hex value
             int AnySKU = Convert.ToInt32(hardwareCheckList.Descendants(@"AnySKU").FirstOrDefault().Value, 16);
             // SKU is parsed as base-16 and compared numerically, e.g. SKU "0A1F" = 2591 passes
-            // against AnySKU "0A00" = 2560; a non-hex SKU throws FormatException, which is not
-            // caught here.
-            return Convert.ToInt32(sku, 16) >= AnySKU;
+            // against AnySKU "0A00" = 2560; an empty or non-hex SKU is unsupported.
+            try
+            {
+                return Convert.ToInt32(sku, 16) >= AnySKU;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         internal static SystemModel ConvertModelID(string modelId)

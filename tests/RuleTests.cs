@@ -49,11 +49,13 @@ namespace HardwareCheck.Tests
         [Fact]
         public void Sku_AllowBlockAndFloor()
         {
-            // Allowed under the floor, blocked over it; otherwise the hex floor decides.
+            // Allowed under the floor, blocked over it; otherwise the hex floor decides, and an
+            // empty SKU fails.
             Assert.True(Check(@"Torritix Inc.", @"Torritix Latitude 1401", @"01a0"));
             Assert.False(Check(@"Torritix Inc.", @"Torritix Latitude 1401", @"0C00"));
             Assert.True(Check(@"Torritix Inc.", @"Torritix Latitude 1401", @"0B00"));
             Assert.False(Check(@"Torritix Inc.", @"Torritix Latitude 1401", @"0AFF"));
+            Assert.False(Check(@"Torritix Inc.", @"Torritix Latitude 1401", @""));
         }
 
         [Fact]
