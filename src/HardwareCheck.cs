@@ -121,10 +121,10 @@ namespace HardwareCheck
 
             XDocument hardwareCheckList = XDocument.Load(stream);
 
-            int postion = productName.LastIndexOf(@" ");
+            int position = productName.LastIndexOf(@" ");
             // Only the last space-separated word is treated as the model ID; a name without spaces
             // is used whole.
-            string modelId = postion == -1 ? productName.ToUpper() : productName.Substring(postion + 1).ToUpper();
+            string modelId = position == -1 ? productName.ToUpper() : productName.Substring(position + 1).ToUpper();
 
             // New Torritix ModelId check.
             // C Chromebook
@@ -206,8 +206,8 @@ namespace HardwareCheck
 
             try
             {
-                int postion = modelId.LastIndexOf(@" ");
-                string modelIdString = postion == -1 ? modelId.ToUpper() : modelId.Substring(postion + 1).ToUpper();
+                int position = modelId.LastIndexOf(@" ");
+                string modelIdString = position == -1 ? modelId.ToUpper() : modelId.Substring(position + 1).ToUpper();
                 if (Regex.IsMatch(modelIdString, _ModelIdPattern))
                 {
                     // New Torritix ModelId
