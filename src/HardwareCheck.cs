@@ -197,28 +197,28 @@ namespace HardwareCheck
             }
         }
 
-        internal static SystemModel ConvertModelID(string modelId)
+        internal static SystemModel ConvertModelID(string productName)
         {
-            if (string.IsNullOrEmpty(modelId))
+            if (string.IsNullOrEmpty(productName))
             {
                 return SystemModel.Unknown;
             }
 
             try
             {
-                int position = modelId.LastIndexOf(@" ");
-                string modelIdString = position == -1 ? modelId.ToUpper() : modelId.Substring(position + 1).ToUpper();
-                if (Regex.IsMatch(modelIdString, _ModelIdPattern))
+                int position = productName.LastIndexOf(@" ");
+                string modelId = position == -1 ? productName.ToUpper() : productName.Substring(position + 1).ToUpper();
+                if (Regex.IsMatch(modelId, _ModelIdPattern))
                 {
                     // New Torritix ModelId
-                    switch (modelIdString[0])
+                    switch (modelId[0])
                     {
                         case 'C':
                             return SystemModel.TorritixChromebooks;
                         case 'D':
                             // A second character of 'A' under family 'D' marks the premium laptop
                             // line.
-                            if (modelIdString[1] == 'A')
+                            if (modelId[1] == 'A')
                             {
                                 return SystemModel.TorritixPremiumLaptops;
                             }
@@ -252,7 +252,7 @@ namespace HardwareCheck
                     foreach (var s in Enum.GetNames(typeof(SystemModel)))
                     {
                         // Matches against the whole product name, not just the last word.
-                        if (modelId.ToUpper().Contains(s.ToUpper()))
+                        if (productName.ToUpper().Contains(s.ToUpper()))
                         {
                             Enum.TryParse(s, true, out family);
                             break;
