@@ -91,7 +91,7 @@ namespace HardwareCheck
                     {
                         // Only the first WMI result is used; an empty result set falls through and
                         // returns false.
-                        foreach (ManagementObject result in results.Cast<ManagementObject>())
+                        foreach (ManagementObject result in results)
                         {
                             // A missing property makes ToString throw, which the catch below turns
                             // into a false result.
